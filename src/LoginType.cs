@@ -1,0 +1,1 @@
+public enum LoginType { NoData, Email, Fb }
