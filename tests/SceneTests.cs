@@ -59,6 +59,7 @@ public class SceneTests
         Assert.Equal("42", ((InputPopup)Host.Scene["InputPopup"]).inputValue);
         Assert.Contains("LoadingPopup", Do("PopupManager ShowLoadingPopup"));
     }
+
     static string Register(string name)
     {
         return Do("MainScene Register", "RegisterPopup nameField " + name, "RegisterPopup emailField " + name + "@example.org",
