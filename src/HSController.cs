@@ -139,6 +139,8 @@ public class HSController : MonoBehaviour {
         if (hs_get.error != null)
         {
             Debug.Log("There was an error getting the register: " + hs_get.error);
+            PopupManager.instance.HidePopups("LoadingPopup");
+            PopupManager.instance.ShowNotificationPopup("Register Failed\n" + hs_get.error, (onFailed));
         }
         else
         {
@@ -175,6 +177,8 @@ public class HSController : MonoBehaviour {
         if (hs_get.error != null)
         {
             Debug.Log("There was an error getting the login: " + hs_get.error);
+            PopupManager.instance.HidePopups("LoadingPopup");
+            PopupManager.instance.ShowNotificationPopup("Login Failed\n" + hs_get.error, (onFailed));
         }
         else
         {
@@ -277,7 +281,7 @@ public class HSController : MonoBehaviour {
     public void UpdateGameData(int thisLevel)
     {
         Debug.Log(DateTime.Now.Date.ToString("yyyy/MM/dd") );
-        StartCoroutine(IEGetScores(UpdateGameData, FilterBy.Level, StaticData.userId, thisLevel, DateTime.Now.Date.ToString("yyyy/MM/dd")));
+        StartCoroutine(IEGetScores(UpdateGameData, FilterBy.Level, StaticData.userId, thisLevel, DateTime.Now.Date.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     private void UpdateGameData(string[] result)

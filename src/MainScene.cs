@@ -118,12 +118,18 @@ public class MainScene : MonoBehaviour {
 
     void OnFailed()
     {
-        _registerPopup.gameObject.SetActive(true);
+        if (_registerPopup)
+        {
+            _registerPopup.gameObject.SetActive(true);
+        }
     }
 
     void OnLoginFailed()
     {
-        _loginPopup.gameObject.SetActive(true);
+        if (_loginPopup)
+        {
+            _loginPopup.gameObject.SetActive(true);
+        }
     }
 
     public void FBAuthentication(ActionType ActionType)

@@ -75,7 +75,10 @@ public class SceneTests
     [Fact]
     public void RegisterKeepsTheNewPlayerOrRefusesATakenName()
     {
-        Assert.StartsWith("Popups:\n", Register("reg"));
+        Host.Act("HSController registerURL game-scores.example/unity/php/gone.php?");
+        Assert.Contains("Register Failed\n404 Not Found", Register("reg"));
+        Assert.StartsWith("Popups: LoginPopup RegisterPopup\n", Do("NotificationPopup OnClick"));
+        Assert.StartsWith("Popups:\n", Do("HSController registerURL game-scores.example/unity/php/register.php?", "RegisterPopup OnClick"));
         Assert.Equal("reg", StaticData.userName);
         Assert.NotEqual("-1", StaticData.userId);
         Assert.Equal(LoginType.Email, (LoginType)PlayerPrefs.GetInt("login"));
@@ -90,7 +93,10 @@ public class SceneTests
         string id = StaticData.userId;
         PlayerPrefs.DeleteAll();
         Host.Build();
-        Assert.Contains("Login Failed\nwrong email or password", Do("LoginPopup emailField log@example.org", "LoginPopup passwordField no", "LoginPopup OnClick"));
+        Host.Act("HSController loginURL game-scores.example/unity/php/gone.php?");
+        Assert.Contains("Login Failed\n404 Not Found", Do("LoginPopup emailField log@example.org", "LoginPopup passwordField no", "LoginPopup OnClick"));
+        Assert.StartsWith("Popups: LoginPopup\n", Do("NotificationPopup OnClick", "HSController loginURL game-scores.example/unity/php/login.php?"));
+        Assert.Contains("Login Failed\nwrong email or password", Do("LoginPopup OnClick"));
         Assert.StartsWith("Popups: LoginPopup\n", Do("NotificationPopup OnClick"));
         Assert.StartsWith("Popups:\n", Do("LoginPopup passwordField pw", "LoginPopup OnClick"));
         Assert.Equal(id, StaticData.userId);
@@ -164,6 +170,9 @@ public class SceneTests
         Assert.StartsWith("Popups: LoginPopup\n", Do("MainScene FBAuthentication Register"));
         Assert.Equal("-1", StaticData.userId);
         Account("Fay");
+        Host.Act("HSController registerURL game-scores.example/unity/php/gone.php?");
+        Assert.Contains("Register Failed", Do("MainScene FBAuthentication Register"));
+        Assert.StartsWith("Popups: LoginPopup\n", Do("NotificationPopup OnClick", "HSController registerURL game-scores.example/unity/php/register.php?"));
         Assert.StartsWith("Popups:\n", Do("MainScene FBAuthentication Register"));
         string id = StaticData.userId;
         Assert.Equal("Fay", StaticData.userName);
@@ -173,6 +182,8 @@ public class SceneTests
         Assert.StartsWith("Popups:\n", Host.State());
         Assert.Equal(id, StaticData.userId);
         StaticData.userId = "-1";
+        Assert.Contains("Login Failed", Do("HSController loginURL game-scores.example/unity/php/gone.php?", "MainScene FBAuthentication Login"));
+        Assert.StartsWith("Popups:\n", Do("NotificationPopup OnClick", "HSController loginURL game-scores.example/unity/php/login.php?"));
         Assert.StartsWith("Popups:\n", Do("MainScene FBAuthentication Login"));
         Assert.Equal(id, StaticData.userId);
     }
