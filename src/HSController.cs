@@ -7,9 +7,9 @@ using UnityEngine;
 
 
 public class HSController : MonoBehaviour {
-    private static HSController instance6;
+    private static HSController instance;
     public string uniqueID;
-    public string name3;
+    public string userName;
     private int score;
     private int level;
     public string[] onlineHighscore;
@@ -21,18 +21,18 @@ public class HSController : MonoBehaviour {
 
     public static HSController Instance
     {
-        get { return instance6; }
+        get { return instance; }
     }
 
     void Awake()
     {
         DontDestroyOnLoad(this.gameObject);
 
-        if (instance6 == null)
+        if (instance == null)
         {
-            instance6 = this;
+            instance = this;
         }
-        else if (instance6 != this)
+        else if (instance != this)
         {
             Destroy(this.gameObject);
             return;
@@ -65,7 +65,7 @@ public class HSController : MonoBehaviour {
         updateOnlineHighscoreData();
 
         string post_url = string.Empty; //enter the variables in the order they appear in your database
-        string hash = Md5Sum(name3 + score + secretKey);
+        string hash = Md5Sum(userName + score + secretKey);
 
         if (StaticData.curLevelId == -1)
         {
@@ -93,7 +93,7 @@ public class HSController : MonoBehaviour {
         if (LevelManager.THIS)
         {
             uniqueID = StaticData.userId;
-            name3 = StaticData.userName;
+            userName = StaticData.userName;
 
             score = LevelManager.Score;
             level = LevelManager.THIS.currentLevel;
