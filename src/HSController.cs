@@ -140,7 +140,7 @@ public class HSController : MonoBehaviour {
         {
             Debug.Log("There was an error getting the register: " + hs_get.error);
             PopupManager.instance.HidePopups("LoadingPopup");
-            PopupManager.instance.ShowNotificationPopup("Register Failed\n" + hs_get.error, (onFailed));
+            PopupManager.instance.ShowNotificationPopup("Register Failed\n" + hs_get.error, onFailed);
         }
         else
         {
@@ -151,7 +151,7 @@ public class HSController : MonoBehaviour {
             {
                 Debug.Log("Register success");
                 string[] regData = help.Split(';');
-                StaticData.userId = regData[1].ToString();
+                StaticData.userId = regData[1];
                 Debug.Log("User ID new: " + StaticData.userId + "@");
                 onGetData();
             }
@@ -159,7 +159,7 @@ public class HSController : MonoBehaviour {
             {
                 Debug.Log("Register failed");
                 PopupManager.instance.HidePopups("LoadingPopup");
-                PopupManager.instance.ShowNotificationPopup("Name or Email already exist", (onFailed));
+                PopupManager.instance.ShowNotificationPopup("Name or Email already exist", onFailed);
             }
         }
     }
@@ -178,13 +178,13 @@ public class HSController : MonoBehaviour {
         {
             Debug.Log("There was an error getting the login: " + hs_get.error);
             PopupManager.instance.HidePopups("LoadingPopup");
-            PopupManager.instance.ShowNotificationPopup("Login Failed\n" + hs_get.error, (onFailed));
+            PopupManager.instance.ShowNotificationPopup("Login Failed\n" + hs_get.error, onFailed);
         }
         else
         {
             string help = hs_get.text.Replace("\n", string.Empty);
             Debug.Log(hs_get.text);
-            string[] regData = help.Split(";"[0]);
+            string[] regData = help.Split(';');
 
             if (help != string.Empty && regData.Length > 1)
             {
@@ -201,7 +201,7 @@ public class HSController : MonoBehaviour {
                 {
                     Debug.Log("Login failed");
                     PopupManager.instance.HidePopups("LoadingPopup");
-                    PopupManager.instance.ShowNotificationPopup("Login Failed\n" + help, (onFailed));
+                    PopupManager.instance.ShowNotificationPopup("Login Failed\n" + help, onFailed);
                 }
                 else if (regType == LoginType.Fb)
                 {

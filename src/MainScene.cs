@@ -150,8 +150,8 @@ public class MainScene : MonoBehaviour {
     private void Register(LoginType loginType)
     {
         HSController.Instance.Register(
-            new Action(() => { OnRegisterSuccess(); SavedLoginType = loginType; }),
-            new NotificationPopup.OnFinished(OnFailed),
+            () => { OnRegisterSuccess(); SavedLoginType = loginType; },
+            OnFailed,
             loginType
         );
     }
@@ -159,8 +159,8 @@ public class MainScene : MonoBehaviour {
     private void Login(LoginType loginType)
     {
         HSController.Instance.Login(
-            new Action(() => { OnLoginSuccess(); SavedLoginType = loginType; }),
-            new NotificationPopup.OnFinished(OnLoginFailed),
+            () => { OnLoginSuccess(); SavedLoginType = loginType; },
+            OnLoginFailed,
             loginType
         );
     }
@@ -170,8 +170,7 @@ public class MainScene : MonoBehaviour {
         get
         {
 
-            int data = PlayerPrefs.GetInt( "login", (int)LoginType.NoData);
-            return (LoginType)data;
+            return (LoginType)PlayerPrefs.GetInt( "login", (int)LoginType.NoData);
             
         }
         set
