@@ -132,9 +132,9 @@ public class MainScene : MonoBehaviour {
         }
     }
 
-    public void FBAuthentication(ActionType ActionType)
+    public void FBAuthentication(ActionType actionType)
     {
-        _actionType = ActionType;
+        _actionType = actionType;
         SavedLoginType = LoginType.Fb;
         if (Facebook.Unity.FB.IsInitialized)
         {
